@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace zenraLix.Logging.Context
+{
+    public interface IExecutionContextAccessor
+    {
+        IReadOnlyDictionary<string, object> CurrentContext { get; }
+    }
+}
