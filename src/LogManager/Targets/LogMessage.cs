@@ -34,7 +34,7 @@ namespace zenraLix.Logging.NLogSetup.Targets
             LoggerName = logEvent.LoggerName;
             Level = logEvent.Level.Name;
             SequenceId = logEvent.SequenceID;
-            Message = logEvent.Message;
+            Message = logEvent.FormattedMessage;
             UnixTimeStamp = (ulong) (DateTime.UtcNow.Subtract(m_unixEpoch)).TotalSeconds;
             StackTrace = logEvent.Exception?.ToString();
             Context = executionContext;
