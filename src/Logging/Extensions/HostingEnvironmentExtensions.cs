@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Hosting;
-using NLog.Common;
 using NLog.Web;
 
 namespace zenraLix.Logging.Extensions

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using zenraLix.Logging.NLogSetup;
 using Microsoft.Extensions.Logging;
-using Scrutor;
 
 namespace zenraLix.Logging.Extensions
 {

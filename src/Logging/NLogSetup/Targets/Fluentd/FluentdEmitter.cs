@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Net.Sockets;
 using zenraLix.Logging.NLogSetup.Targets.Tcp;
-using MsgPack;
 using MsgPack.Serialization;
 
 namespace zenraLix.Logging.NLogSetup.Targets.Fluentd

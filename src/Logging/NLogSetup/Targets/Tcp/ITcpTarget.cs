@@ -1,6 +1,3 @@
-using NLog.Config;
-using NLog.Targets;
-
 namespace zenraLix.Logging.NLogSetup.Targets.Tcp
 {
     /// <summary>

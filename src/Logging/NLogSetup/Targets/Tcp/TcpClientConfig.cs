@@ -1,5 +1,3 @@
-using MsgPack.Serialization;
-
 namespace zenraLix.Logging.NLogSetup.Targets
 {
     public class TcpClientConfig
