@@ -8,11 +8,11 @@ namespace zenraLix.Logging.NLogSetup.Targets.FluentBit
 {
     internal class FluentBitEmitter : TcpEmitter
     {
-        private readonly JsonSerializer _serializer;
+        private readonly JsonSerializer m_serializer;
 
         public FluentBitEmitter()
         {
-            _serializer = new JsonSerializer
+            m_serializer = new JsonSerializer
             {
                 NullValueHandling = NullValueHandling.Ignore,
                 ContractResolver = new DefaultContractResolver()
@@ -25,7 +25,7 @@ namespace zenraLix.Logging.NLogSetup.Targets.FluentBit
         protected override void SerializeMessage(LogMessage message, NetworkStream stream)
         {
             var sw = new StreamWriter(stream);
-            _serializer.Serialize(sw, message);
+            m_serializer.Serialize(sw, message);
             sw.Flush();
         }
     }
