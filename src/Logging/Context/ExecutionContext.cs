@@ -25,7 +25,7 @@ namespace zenraLix.Logging.Context
 
         private static IImmutableDictionary<string, object> Value
         {
-            get => current.Value ?? (Value = ImmutableDictionary.ToImmutableDictionary(new Dictionary<string, object>()));
+            get => current.Value ?? (Value = ImmutableDictionary<string, object>.Empty);
             set => current.Value = value;
         }
 
